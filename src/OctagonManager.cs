@@ -271,7 +271,7 @@ public class OctagonManager : MonoBehaviour {
         lastLevelTime = time;
         if (PlayGameServices.isSignedIn()) {
             // Seconds become integer milliseconds, so 12.345 s is submitted as 12345.
-            PlayGameServices.submitScore("YOUR_TIME_LEADERBOARD_ID", (int)(time * 1e3f));
+            PlayGameServices.submitScore("YOUR_ENDLESS_LEADERBOARD_ID", (int)(time * 1e3f));
         }
         if (longestTime < time) {
             longestTime = time;
@@ -292,9 +292,7 @@ public class OctagonManager : MonoBehaviour {
         Debug.Log("level finished: " + levelIndex);
         if (PlayGameServices.isSignedIn()) {
             // The leaderboard shows a 1-based level count, so index 4 is submitted as 5.
-            PlayGameServices.submitScore("YOUR_LEVEL_LEADERBOARD_ID", (long)(levelIndex + 1));
-            PlayGameServices.setStateData(highestFinishedLevelIndex.ToString(), 0);
-            PlayGameServices.updateCloudDataForKey(0, true);
+            PlayGameServices.submitScore("YOUR_CLASSIC_LEADERBOARD_ID", (long)(levelIndex + 1));
         }
         longestDistance = 0f;
         if (highestFinishedLevelIndex < levelIndex) {
@@ -304,6 +302,11 @@ public class OctagonManager : MonoBehaviour {
             // the highest index was raised just above.
             SetCurrentLevelIndex(levelIndex + 1);
             GA.API.Design.NewEvent("highestFinishedLevelIndex:" + highestFinishedLevelIndex);
+        }
+        if (PlayGameServices.isSignedIn()) {
+            // Written after the record is raised, so the cloud holds the new record.
+            PlayGameServices.setStateData(highestFinishedLevelIndex.ToString(), 0);
+            PlayGameServices.updateCloudDataForKey(0, true);
         }
     }
 
