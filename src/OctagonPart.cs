@@ -157,10 +157,32 @@ public class OctagonPart : MonoBehaviour {
 
     public void SetAsOctagonPart () {
         isObstacle = false;
+        if (octagonPartMesh == null) {
+            octagonPartMesh = CreateOctagonPartMesh();
+        }
+        SetMesh(octagonPartMesh, 8, OctagonManager.Instance.octagonMaterial);
     }
 
     public void SetAsObstacle (ObstacleJoinType joinType) {
         isObstacle = true;
+        if (obstacleMesh == null) {
+            obstacleMesh = new Mesh[4];
+        }
+        if (obstacleMesh[(int)joinType] == null) {
+            obstacleMesh[(int)joinType] = CreateObstacleMesh(joinType);
+        }
+        SetMesh(obstacleMesh[(int)joinType], 9, OctagonManager.Instance.obstacleMaterial);
+    }
+
+    /// <summary>
+    /// Shared mesh, a collider of it for the runner's raycasts, and the layer they mask: 8 for wall,
+    /// 9 for obstacles.
+    /// </summary>
+    private void SetMesh (Mesh mesh, int layer, Material material) {
+        gameObject.AddComponent<MeshFilter>().sharedMesh = mesh;
+        gameObject.AddComponent<MeshRenderer>().sharedMaterial = material;
+        gameObject.AddComponent<MeshCollider>().sharedMesh = mesh;
+        gameObject.layer = layer;
     }
 
     public enum ObstacleJoinType {
