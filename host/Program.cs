@@ -63,8 +63,8 @@ public class Program {
 				Frames(1);
 			} else if (w[0] == "tilt" && w.Length == 4) {
 				Input.acceleration = new Vector3(Number(w[1]), Number(w[2]), Number(w[3]));
-			} else if (w[0] == "press" && (w.Length == 2 || w.Length == 3)) {
-				Press(w[1], w.Length == 3 ? w[2] : null);
+			} else if (w[0] == "press" && w.Length >= 2) {
+				Press(w[1], w.Length > 2 ? string.Join(" ", w, 2, w.Length - 2) : null);
 			} else if (w[0] == "alert" && w.Length == 2) {
 				if (!EtceteraAndroidManager.AnswerAlert(w[1] == "cancel" ? null : w[1])) {
 					Console.WriteLine("No open alert has that button");
@@ -123,22 +123,22 @@ public class Program {
 	public string Show() {
 		List<string> lines = new List<string>();
 		lines.Add("screen: " + scene.gui.getCurrentScreen().name);
-		List<string> panels = new List<string>();
+		List<string> shown = new List<string>();
 		foreach (GameObject o in EngineLoop.Objects) {
 			dfControl control = o.GetComponent<dfControl>();
 			if (!control || !control.IsVisible) {
 				continue;
 			}
 			string text = control is dfButton b ? b.Text : (control is dfLabel l ? l.Text : (control is dfRichTextLabel r ? r.Text : null));
-			if (control is dfPanel) {
-				panels.Add(o.name);
-			} else if (!string.IsNullOrEmpty(text)) {
+			if (!string.IsNullOrEmpty(text)) {
 				lines.Add("  " + o.name + ": " + Regex.Replace(text, "<[^>]*>", string.Empty));
 			} else if (control is dfButton button && button.BackgroundSprite != null) {
 				lines.Add("  " + o.name + ": sprite " + button.BackgroundSprite);
+			} else {
+				shown.Add(o.name);
 			}
 		}
-		lines.Insert(1, "  panels: " + string.Join(", ", panels));
+		lines.Insert(1, "  shown: " + string.Join(", ", shown));
 		if (scene.gui.gameScore.activeInHierarchy) {
 			string score = string.Empty;
 			foreach (TextMesh t in new TextMesh[] { scene.gui.scoreText1, scene.gui.scoreText2, scene.gui.scoreText3, scene.gui.scoreText4, scene.gui.scoreText5, scene.gui.scoreText6, scene.gui.scoreText7, scene.gui.scoreText8 }) {

@@ -96,6 +96,16 @@ namespace UnityEngine {
 			return null;
 		}
 
+		public T[] GetComponents<T>() where T : Component {
+			List<T> found = new List<T>();
+			foreach (Component c in components) {
+				if (c is T t) {
+					found.Add(t);
+				}
+			}
+			return found.ToArray();
+		}
+
 		internal GameObject Clone(Transform parent, List<Behaviour> added) {
 			GameObject clone = new GameObject(name);
 			clone.layer = layer;
