@@ -20,7 +20,7 @@ public class Program {
 		string prefs = args.Length == 2 && args[0] == "--prefs" ? args[1] : "octagon-prefs.txt";
 		Program program = new Program(Scene.Build(prefs));
 		Console.WriteLine("Octagon console host; progress is kept in " + prefs + ". " + Usage);
-		program.Frames(1);
+		program.Frames(2);
 		string line;
 		while (!Application.isQuitRequested && (line = Console.ReadLine()) != null) {
 			program.Run(line);

@@ -26,7 +26,7 @@ public abstract class GameTest : IDisposable {
 	protected void Start(string prefsPath) {
 		scene = Scene.Build(prefsPath);
 		host = new Program(scene);
-		host.Frames(1);
+		host.Frames(2);
 	}
 
 	/// <summary>Saved progress from an earlier run, then the game started on it.</summary>
@@ -66,6 +66,45 @@ public abstract class GameTest : IDisposable {
 	/// <summary>From the main menu into play: the start screen, the level, and the controls help closed.</summary>
 	protected void PlayFirstLevel() {
 		Run("key Return", "key Return", "key Space");
+	}
+
+	protected string Text(string name) {
+		dfControl c = Find<dfControl>(name);
+		return c is dfButton b ? b.Text : (c is dfLabel l ? l.Text : ((dfRichTextLabel)c).Text);
+	}
+
+	protected bool Visible(string name) {
+		return Find<dfControl>(name).IsVisible;
+	}
+
+	/// <summary>Runs frames until that screen shows, at most maxFrames.</summary>
+	protected void WaitFor(string screen, int maxFrames) {
+		for (int i = 0; i < maxFrames && ScreenName != screen; i++) {
+			host.Frames(1);
+		}
+		Assert.Equal(screen, ScreenName);
+	}
+
+	/// <summary>Takes the generated level away, so a test lays its own walls.</summary>
+	protected void ClearLevel() {
+		foreach (OctagonPart p in Parts(false)) {
+			UnityEngine.Object.Destroy(p.gameObject);
+		}
+		foreach (OctagonPart p in Parts(true)) {
+			UnityEngine.Object.Destroy(p.gameObject);
+		}
+	}
+
+	protected OctagonPart Part(Vector2 pivot, int side, float from, float to) {
+		OctagonPart part = new GameObject("test part").AddComponent<OctagonPart>();
+		part.SetPart(pivot, side, from, to);
+		return part;
+	}
+
+	protected void Walls(Vector2 pivot, params int[] sides) {
+		foreach (int side in sides) {
+			Part(pivot, side, 0f, 5000f).SetAsOctagonPart();
+		}
 	}
 
 	/// <summary>The clip a source of the AudioManager plays now, or null.</summary>

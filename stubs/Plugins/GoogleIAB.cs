@@ -31,9 +31,11 @@ public class GoogleSkuInfo {
 
 public static class GoogleIABManager {
 	public static event Action billingSupportedEvent;
+#pragma warning disable 414
 	public static event Action<string> billingNotSupportedEvent;
 	public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
 	public static event Action<string> queryInventoryFailedEvent;
+#pragma warning restore 414
 	public static event Action<GooglePurchase> purchaseSucceededEvent;
 	public static event Action<string> purchaseFailedEvent;
 
