@@ -128,7 +128,7 @@ public abstract class GameTest : IDisposable {
 		return parts;
 	}
 
-	static bool Same(Vector2 a, Vector2 b) {
+	protected static bool Same(Vector2 a, Vector2 b) {
 		return (a - b).magnitude < 1e-3f;
 	}
 
