@@ -15,11 +15,11 @@ public class Program {
 		this.scene = scene;
 	}
 
-	/// <summary>Saved progress goes to the file given with --prefs, else octagon-prefs.txt here.</summary>
+	/// <summary>Saved progress goes to the file given with --prefs, else progress.txt here.</summary>
 	public static int Main(string[] args) {
-		string prefs = args.Length == 2 && args[0] == "--prefs" ? args[1] : "octagon-prefs.txt";
+		string prefs = args.Length == 2 && args[0] == "--prefs" ? args[1] : "progress.txt";
 		Program program = new Program(Scene.Build(prefs));
-		Console.WriteLine("Octagon console host; progress is kept in " + prefs + ". " + Usage);
+		Console.WriteLine("Console host; progress is kept in " + prefs + ". " + Usage);
 		program.Frames(2);
 		string line;
 		while (!Application.isQuitRequested && (line = Console.ReadLine()) != null) {
