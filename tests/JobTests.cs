@@ -109,7 +109,7 @@ public class JobTests : GameTest {
 	public void GameOverShowsTheResultsAndRetryKeepsTheLayoutWhileRegenerateMakesANewOne() {
 		PlayFirstLevel();
 		WaitFor("gameOverScreen", 5000);
-		Assert.Equal("NEW BEST", Text("gameOverScreenResultsNewBestLabel").Contains("NEW BEST") ? "NEW BEST" : null);
+		Assert.Contains("NEW BEST", Text("gameOverScreenResultsNewBestLabel"));
 		Assert.Matches(@"LAST .*\d\.\d\d%", Text("gameOverScreenResultsLastLabel"));
 		RadialSprite[] octagons = EngineLoop.Objects.Select(o => o.GetComponent<RadialSprite>()).Where(r => r && r.renderer.enabled && r.name.EndsWith("(Clone)")).ToArray();
 		Assert.Equal(3, octagons.Length);

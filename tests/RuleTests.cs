@@ -17,11 +17,18 @@ public class ProgressRuleTests : GameTest {
 
 	[Fact]
 	public void StoredIndexesAreClampedOnLoadAndEndlessNeedsPremium() {
-		StartWith("highestFinishedLevelIndex", 4, "currentLevelIndex", 9, "lastPlayedLevelIndex", 9, "isEndlessMode", 1);
-		Assert.Equal(5, Manager.GetCurrentLevelIndex());
-		Assert.Equal(5, Manager.GetLastPlayedLevelIndex());
-		Run("swipe 640 200 640 650", "key Return");
-		Assert.Equal("premiumScreen", ScreenName);
+		string path = System.IO.Path.GetTempFileName();
+		PlayerPrefs.Load(path);
+		PlayerPrefs.SetInt("highestFinishedLevelIndex", 4);
+		PlayerPrefs.SetInt("currentLevelIndex", 9);
+		PlayerPrefs.SetInt("lastPlayedLevelIndex", 9);
+		PlayerPrefs.SetInt("isEndlessMode", 1);
+		OctagonManager loaded = Scene.Build(path).octagonManager;
+		Assert.Equal(5, loaded.GetCurrentLevelIndex());
+		Assert.Equal(5, loaded.GetLastPlayedLevelIndex());
+		Assert.False(loaded.IsEndlessMode());
+		PlayerPrefs.SetInt("isPremium", 1);
+		Assert.True(Scene.Build(path).octagonManager.IsEndlessMode());
 	}
 
 	[Fact]
@@ -149,11 +156,15 @@ public class PlayerRuleTests : GameTest {
 		}
 	}
 
-	[Fact]
-	public void HeldKeysRepeatAfterHalfASecondAndAPressDuringAMoveWaits() {
+	void PlayInAWholeOctagon() {
 		PlayFirstLevel();
 		ClearLevel();
 		Walls(centre, 0, 1, 2, 3, 4, 5, 6, 7);
+	}
+
+	[Fact]
+	public void HeldKeysRepeatAfterHalfASecondAndAPressDuringAMoveWaits() {
+		PlayInAWholeOctagon();
 		Run("hold LeftArrow 20", "wait 20");
 		Assert.Equal(315f, scene.player.transform.eulerAngles.z, 2);
 		// At once, again after 0.5 s, and once more as the key, still held, waits for that move's end.
@@ -165,9 +176,7 @@ public class PlayerRuleTests : GameTest {
 
 	[Fact]
 	public void TapsAndSwipesMoveAndFlipByScreenHalf() {
-		PlayFirstLevel();
-		ClearLevel();
-		Walls(centre, 0, 1, 2, 3, 4, 5, 6, 7);
+		PlayInAWholeOctagon();
 		Run("swipe 900 300 700 300", "wait 15");
 		Assert.Equal(315f, scene.player.transform.eulerAngles.z, 2);
 		Run("swipe 600 200 600 400", "wait 25");

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	public class AndroidJavaObject {
 		public readonly string className;
-		public readonly List<KeyValuePair<string, object[]>> calls = new List<KeyValuePair<string, object[]>>();
+		readonly List<KeyValuePair<string, object[]>> calls = new List<KeyValuePair<string, object[]>>();
 
 		public AndroidJavaObject(string className, params object[] args) {
 			this.className = className;

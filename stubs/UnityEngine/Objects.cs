@@ -247,11 +247,5 @@ namespace UnityEngine {
 		public void LookAt(Vector3 target, Vector3 worldUp) {
 			rotation = Quaternion.LookRotation(target - position, worldUp);
 		}
-
-		public int childCount { get { return children.Count; } }
-
-		public Transform GetChild(int index) {
-			return children[index];
-		}
 	}
 }

@@ -52,7 +52,6 @@ namespace UnityEngine {
 
 		public void SetFloat(string property, float value) { floats[property] = value; }
 		public void SetColor(string property, Color value) { colors[property] = value; }
-		public float GetFloat(string property) { float v; return floats.TryGetValue(property, out v) ? v : 0f; }
 	}
 
 	public class Renderer : Component {
@@ -72,7 +71,6 @@ namespace UnityEngine {
 				}
 				return ownMaterial;
 			}
-			set { ownMaterial = value; sharedMaterial = value; }
 		}
 	}
 
