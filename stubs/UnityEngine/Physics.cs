@@ -65,10 +65,9 @@ namespace UnityEngine {
 		/// </summary>
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) {
 			hitInfo = new RaycastHit();
-			colliders.RemoveAll(c => !c);
 			float best = maxDistance;
 			foreach (MeshCollider c in colliders) {
-				if ((layerMask & (1 << c.gameObject.layer)) == 0 || !c.sharedMesh || !c.gameObject.activeInHierarchy) {
+				if (!c || (layerMask & (1 << c.gameObject.layer)) == 0 || !c.sharedMesh || !c.gameObject.activeInHierarchy) {
 					continue;
 				}
 				Vector3 min, max;
