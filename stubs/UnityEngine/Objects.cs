@@ -65,8 +65,6 @@ namespace UnityEngine {
 		}
 
 		public Transform transform { get { return ownTransform; } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && !destroyed && (!ownTransform.parent || ownTransform.parent.gameObject.activeInHierarchy); } }
 
 		public void SetActive(bool value) {
