@@ -104,9 +104,13 @@ public class Program {
 		return new Vector3(Number(w[at]), Number(w[at + 1]), 0f);
 	}
 
-	/// <summary>A GUI button: calls that public method of GUIManager, as the scene's bindings do.</summary>
+	/// <summary>
+	/// A GUI button: calls that public method of GUIManager, as the scene's bindings do; the handlers it
+	/// hands to the plug-ins' events are the plug-ins' to call, not a button's.
+	/// </summary>
 	void Press(string method, string argument) {
-		MethodInfo m = typeof(GUIManager).GetMethod(method, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+		bool handler = Regex.IsMatch(method, "^(PlayGameServices|GoogleIAB|Chartboost|OnEveryplay)|Alert(ButtonClicked|Cancelled)Event$");
+		MethodInfo m = handler ? null : typeof(GUIManager).GetMethod(method, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
 		int parameters = m == null ? -1 : m.GetParameters().Length;
 		if (parameters != (argument == null ? 0 : 1) || (parameters == 1 && m.GetParameters()[0].ParameterType != typeof(string))) {
 			Console.WriteLine("No such button: " + method + (argument == null ? string.Empty : " " + argument));

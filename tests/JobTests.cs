@@ -209,7 +209,8 @@ public class JobTests : GameTest {
 	public void PremiumShowsThePriceAndTheStoreAnswersUnpaid() {
 		Run("press ShowPremium");
 		Assert.Equal("<b>BUY NOW</b> FOR $1.99", Text("premiumScreenBuyLabel"));
-		Run("press PurchasePremium", "wait 2", "press RestorePurchase", "wait 2");
+		Run("press PurchasePremium", "wait 2", "press RestorePurchase", "wait 2", "press GoogleIABPurchaseFailed Item Already Owned");
+		Assert.Contains("No such button: GoogleIABPurchaseFailed Item Already Owned", Printed);
 		Assert.Contains("Toast: Premium purchase failed", Printed);
 		Assert.Contains("Toast: No previous purchase of Premium to restore", Printed);
 		Assert.False(Manager.IsPremium());
