@@ -74,8 +74,8 @@ public class Scene {
 	}
 
 	/// <summary>
-	/// Each df field gets its own object named after the field, under the screen whose name begins
-	/// its name, so that a hidden screen hides it.
+	/// Each df field gets its own object named after the field, under the screen, or the panel inside
+	/// one, whose name begins its name the longest, so that a hidden screen or panel hides it.
 	/// </summary>
 	static void FillGui(Scene scene) {
 		GUIManager gui = scene.gui;
@@ -110,6 +110,9 @@ public class Scene {
 				value = Child(field.Name, ScreenOf(field.Name, screens, uiRoot));
 			} else if (typeof(dfControl).IsAssignableFrom(type)) {
 				value = Child(field.Name, ScreenOf(field.Name, screens, uiRoot)).AddComponent(type);
+				if (type == typeof(dfPanel)) {
+					screens[field.Name] = ((dfPanel)value).gameObject;
+				}
 			} else if (type.IsArray) {
 				Array controls = Array.CreateInstance(type.GetElementType(), 2);
 				for (int i = 0; i < controls.Length; i++) {
@@ -131,13 +134,16 @@ public class Scene {
 	}
 
 	static GameObject ScreenOf(string name, Dictionary<string, GameObject> screens, GameObject uiRoot) {
+		GameObject parent = uiRoot;
+		int length = 0;
 		foreach (KeyValuePair<string, GameObject> screen in screens) {
 			// The alert view's buttons and labels are named alertView…, without "Screen".
-			if (name.StartsWith(screen.Key) || (screen.Key == "alertViewScreen" && name.StartsWith("alertView"))) {
-				return screen.Value;
+			if ((name.StartsWith(screen.Key) || (screen.Key == "alertViewScreen" && name.StartsWith("alertView"))) && screen.Key.Length > length) {
+				parent = screen.Value;
+				length = screen.Key.Length;
 			}
 		}
-		return uiRoot;
+		return parent;
 	}
 
 	static GameObject Child(string name, GameObject parent) {

@@ -42,6 +42,7 @@ public class JobTests : GameTest {
 		Run("tap 400 300");
 		Assert.Equal("startGameScreen", ScreenName);
 		Assert.Contains("LEVELS FINISHED</span> <b><span style=\"color: #FB0025\">0", Text("startGameScreenHeaderLabel"));
+		Assert.True(Visible("startGameScreenClassicSidePanelButtons0") && !Visible("startGameScreenEndlessSidePanelButtons0"));
 		StartWith("highestFinishedLevelIndex", 1, "currentLevelIndex", 0);
 		Run("key Return");
 		Assert.True(Visible("startGameScreenHeaderPracticeLabel"));
@@ -152,6 +153,7 @@ public class JobTests : GameTest {
 		GoogleIAB.AnswerPaidForTest(false);
 		Run("press ShowGameCenter", "press ShowPremium", "press PurchasePremium", "wait 2", "swipe 640 200 640 650", "key Return");
 		Assert.Contains("BEST TIME", Text("startGameScreenHeaderLabel"));
+		Assert.True(Visible("startGameScreenEndlessSidePanelButtons0") && !Visible("startGameScreenClassicSidePanelButtons0"));
 		Run("key Return", "key Space", "wait 120");
 		Assert.True(Manager.IsEndlessMode());
 		Assert.Matches(@"score: \d\.\d\ds", host.Show());
