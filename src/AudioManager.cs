@@ -35,6 +35,7 @@ public class AudioManager : MonoBehaviour {
 	int last60sClipIndex;
 	int obstacleHitCount;
 	bool playingEndlessLevel;
+	bool endlessMusicPaused;
 
 	void Awake() {
 		instance = this;
@@ -206,10 +207,15 @@ public class AudioManager : MonoBehaviour {
 	}
 
 	public void PauseMusic() {
+		// As in PauseGame, the flag is cleared so Update keeps the paused clip; ResumeMusic gives it back.
+		endlessMusicPaused |= playingEndlessLevel;
+		playingEndlessLevel = false;
 		musicSource.Pause();
 	}
 
 	public void ResumeMusic() {
+		playingEndlessLevel |= endlessMusicPaused;
+		endlessMusicPaused = false;
 		musicSource.Play();
 	}
 

@@ -158,7 +158,13 @@ public class JobTests : GameTest {
 		Assert.True(Manager.IsEndlessMode());
 		Assert.Matches(@"score: \d\.\d\ds", host.Show());
 		Assert.True(scene.player.maxSpeed > 45f);
-		Assert.NotNull(Playing(n => n.StartsWith("mainMusics60")));
+		string track = Playing(n => n.StartsWith("mainMusics60"));
+		Assert.NotNull(track);
+		scene.audioManager.PauseMusic();
+		Run("wait 2");
+		Assert.Null(Playing(n => n.StartsWith("mainMusics60")));
+		scene.audioManager.ResumeMusic();
+		Assert.Equal(track, Playing(n => n.StartsWith("mainMusics60")));
 		WaitFor("gameOverScreen", 5000);
 		Assert.True(Manager.GetLongestTime() > 0f);
 		Assert.Equal((long)(Manager.GetLongestTime() * 1000f), PlayGameServices.leaderboards["YOUR_ENDLESS_LEADERBOARD_ID"][0].value);
