@@ -59,7 +59,6 @@ public class Scene {
 		player.playerShadow = Child("PlayerShadow", playerObject);
 		player.playerShadow.AddComponent<MeshRenderer>().sharedMaterial = new Material("ShadowMaterial");
 		player.playerBodySize = 0.5f;
-		player.decceleration = 0.9f;
 		player.octagonGenerator = scene.generator;
 		player.octagonManager = octagonManager;
 		scene.mainCamera = Child("Main Camera", playerObject).AddComponent<Camera>();

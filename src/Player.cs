@@ -20,7 +20,7 @@ public class Player : MonoBehaviour
     }
 
     public float acceleration = 1.1f;
-    public float decceleration = 1.1f;
+    public float decceleration = 0.9f;
     public float moveAnimationDuration = 0.16666667f;
     public float jumpAnimationDuration = 0.33333334f;
     public float fallAnimationDuration = 1f;
