@@ -1030,6 +1030,7 @@ public class GUIManager : MonoBehaviour
 		public void OnEveryplayReadyForRecording(bool enabled)
 		{
 				Debug.Log ("Everyplay enabled = " + enabled);
+				everyplayReadForRecording = enabled;
 		}
 
 		#endregion

@@ -96,7 +96,7 @@ public class OctagonManager : MonoBehaviour {
         }
 		parts = new List<OctagonPart>();
         octagonContainer = new GameObject();
-        // These handlers are registered on static GPGManager events.
+        // These handlers are registered on static GPGManager events, and removed in OnDestroy.
         GPGManager.submitScoreFailedEvent += PlayServicesSubmitScoreFailed;
         GPGManager.submitScoreSucceededEvent += PlayServicesSubmitScoreSucceeded;
         GPGManager.loadCloudDataForKeySucceededEvent += PlayServicesLoadCloudDataForKeySucceeded;
@@ -115,6 +115,9 @@ public class OctagonManager : MonoBehaviour {
     /// </summary>
     void OnDestroy () {
         instance = null;
+        GPGManager.submitScoreFailedEvent -= PlayServicesSubmitScoreFailed;
+        GPGManager.submitScoreSucceededEvent -= PlayServicesSubmitScoreSucceeded;
+        GPGManager.loadCloudDataForKeySucceededEvent -= PlayServicesLoadCloudDataForKeySucceeded;
         octagonMaterial.SetFloat("_GradientLinePos", 0f);
         octagonMaterial.SetFloat("_CameraZPos", 0f);
         obstacleMaterial.SetFloat("_GradientLinePos", 0f);
@@ -350,6 +353,7 @@ public class OctagonManager : MonoBehaviour {
     public void RegenerateLevel () {
         // Records the level as played before building it.
         lastPlayedLevelIndex = currentLevelIndex;
+        PlayerPrefs.SetInt("lastPlayedLevelIndex", lastPlayedLevelIndex);
         CreateNewLevel();
     }
 
