@@ -69,7 +69,7 @@ public class Player : MonoBehaviour
     private KeyCode nextKeyCode;
     private int lastKeyCodeCounter;
     private StripsManager stripsManager;
-    private Player.AnimationState animationState;
+    private AnimationState animationState;
 
     private void Awake()
     {
@@ -79,12 +79,12 @@ public class Player : MonoBehaviour
 
     private void Start()
     {
-        stripsManager = base.GetComponent<StripsManager>();
+        stripsManager = GetComponent<StripsManager>();
         shadowTransform = playerShadow.GetComponent<Transform>();
         bodyTransform = playerBody.GetComponent<Transform>();
         hullTransform = playerBodyHull.GetComponent<Transform>();
         cameraTransform = mainCamera.GetComponent<Transform>();
-        thisTransform = base.GetComponent<Transform>();
+        thisTransform = GetComponent<Transform>();
         // Renderer.material gives this renderer its own material instance, so fading the alpha
         // changes only this shadow.
         playerShadowMaterial = playerShadow.GetComponent<Renderer>().material;
@@ -115,9 +115,9 @@ public class Player : MonoBehaviour
             // repeats after 0.5 s. Once it has repeated (counter > 0) it fires again on every idle
             // frame. A different key fires at once. Left wins over right, up, A, D and W when
             // several are held.
-            if (nextKeyCode == KeyCode.LeftArrow && animationState == Player.AnimationState.None || Input.GetKey(KeyCode.LeftArrow) && (Time.timeSinceLevelLoad - lastKeyDownTime > 0.5f || lastKeyCode != KeyCode.LeftArrow || lastKeyCodeCounter > 0))
+            if (nextKeyCode == KeyCode.LeftArrow && animationState == AnimationState.None || Input.GetKey(KeyCode.LeftArrow) && (Time.timeSinceLevelLoad - lastKeyDownTime > 0.5f || lastKeyCode != KeyCode.LeftArrow || lastKeyCodeCounter > 0))
             {
-                if (animationState == Player.AnimationState.None)
+                if (animationState == AnimationState.None)
                 {
                     nextKeyCode = KeyCode.Escape;
                     if (lastKeyCode == KeyCode.LeftArrow)
@@ -142,9 +142,9 @@ public class Player : MonoBehaviour
             }
             else
             {
-                if (nextKeyCode == KeyCode.RightArrow && animationState == Player.AnimationState.None || Input.GetKey(KeyCode.RightArrow) && (Time.timeSinceLevelLoad - lastKeyDownTime > 0.5f || lastKeyCode != KeyCode.RightArrow || lastKeyCodeCounter > 0))
+                if (nextKeyCode == KeyCode.RightArrow && animationState == AnimationState.None || Input.GetKey(KeyCode.RightArrow) && (Time.timeSinceLevelLoad - lastKeyDownTime > 0.5f || lastKeyCode != KeyCode.RightArrow || lastKeyCodeCounter > 0))
                 {
-                    if (animationState == Player.AnimationState.None)
+                    if (animationState == AnimationState.None)
                     {
                         nextKeyCode = KeyCode.Escape;
                         if (lastKeyCode == KeyCode.RightArrow)
@@ -167,9 +167,9 @@ public class Player : MonoBehaviour
                 }
                 else
                 {
-                    if (nextKeyCode == KeyCode.UpArrow && animationState == Player.AnimationState.None || Input.GetKey(KeyCode.UpArrow) && (Time.timeSinceLevelLoad - lastKeyDownTime > 0.5f || lastKeyCode != KeyCode.UpArrow || lastKeyCodeCounter > 0))
+                    if (nextKeyCode == KeyCode.UpArrow && animationState == AnimationState.None || Input.GetKey(KeyCode.UpArrow) && (Time.timeSinceLevelLoad - lastKeyDownTime > 0.5f || lastKeyCode != KeyCode.UpArrow || lastKeyCodeCounter > 0))
                     {
-                        if (animationState == Player.AnimationState.None)
+                        if (animationState == AnimationState.None)
                         {
                             nextKeyCode = KeyCode.Escape;
                             if (lastKeyCode == KeyCode.UpArrow)
@@ -194,9 +194,9 @@ public class Player : MonoBehaviour
                     }
                     else
                     {
-                        if (nextKeyCode == KeyCode.A && animationState == Player.AnimationState.None || Input.GetKey(KeyCode.A) && (Time.timeSinceLevelLoad - lastKeyDownTime > 0.5f || lastKeyCode != KeyCode.A || lastKeyCodeCounter > 0))
+                        if (nextKeyCode == KeyCode.A && animationState == AnimationState.None || Input.GetKey(KeyCode.A) && (Time.timeSinceLevelLoad - lastKeyDownTime > 0.5f || lastKeyCode != KeyCode.A || lastKeyCodeCounter > 0))
                         {
-                            if (animationState == Player.AnimationState.None)
+                            if (animationState == AnimationState.None)
                             {
                                 nextKeyCode = KeyCode.Escape;
                                 if (lastKeyCode == KeyCode.A)
@@ -219,9 +219,9 @@ public class Player : MonoBehaviour
                         }
                         else
                         {
-                            if (nextKeyCode == KeyCode.D && animationState == Player.AnimationState.None || Input.GetKey(KeyCode.D) && (Time.timeSinceLevelLoad - lastKeyDownTime > 0.5f || lastKeyCode != KeyCode.D || lastKeyCodeCounter > 0))
+                            if (nextKeyCode == KeyCode.D && animationState == AnimationState.None || Input.GetKey(KeyCode.D) && (Time.timeSinceLevelLoad - lastKeyDownTime > 0.5f || lastKeyCode != KeyCode.D || lastKeyCodeCounter > 0))
                             {
-                                if (animationState == Player.AnimationState.None)
+                                if (animationState == AnimationState.None)
                                 {
                                     nextKeyCode = KeyCode.Escape;
                                     if (lastKeyCode == KeyCode.D)
@@ -244,9 +244,9 @@ public class Player : MonoBehaviour
                             }
                             else
                             {
-                                if (nextKeyCode == KeyCode.W && animationState == Player.AnimationState.None || Input.GetKey(KeyCode.W) && (Time.timeSinceLevelLoad - lastKeyDownTime > 0.5f || lastKeyCode != KeyCode.W || lastKeyCodeCounter > 0))
+                                if (nextKeyCode == KeyCode.W && animationState == AnimationState.None || Input.GetKey(KeyCode.W) && (Time.timeSinceLevelLoad - lastKeyDownTime > 0.5f || lastKeyCode != KeyCode.W || lastKeyCodeCounter > 0))
                                 {
-                                    if (animationState == Player.AnimationState.None)
+                                    if (animationState == AnimationState.None)
                                     {
                                         nextKeyCode = KeyCode.Escape;
                                         if (lastKeyCode == KeyCode.W)
@@ -273,7 +273,7 @@ public class Player : MonoBehaviour
                 }
             }
         }
-        if (animationState == Player.AnimationState.None && distanceTraveled < octagonManager.GetLevelLength())
+        if (animationState == AnimationState.None && distanceTraveled < octagonManager.GetLevelLength())
         {
             HandleTouches();
         }
@@ -344,7 +344,7 @@ public class Player : MonoBehaviour
                 }
                 else
                 {
-                    if (animationState == Player.AnimationState.None)
+                    if (animationState == AnimationState.None)
                     {
                         WaitForEnd();
                     }
@@ -352,12 +352,12 @@ public class Player : MonoBehaviour
             }
         }
         // Distance and time freeze while falling, so the score stays at the point of the fall.
-        if (animationState != Player.AnimationState.FallDown)
+        if (animationState != AnimationState.FallDown)
         {
             distanceTraveled += currentSpeed;
             elapsedTime += (double)Time.deltaTime;
         }
-        if (animationState != Player.AnimationState.None && animationProgress < 1f)
+        if (animationState != AnimationState.None && animationProgress < 1f)
         {
             // Progress runs from 0 to 1 over animationDuration and is clamped at 1. Completion is
             // handled at the end of this method.
@@ -375,7 +375,7 @@ public class Player : MonoBehaviour
         }
         else
         {
-            if (animationState != Player.AnimationState.Jump && animationState != Player.AnimationState.JumpToTopFromLeft && animationState != Player.AnimationState.JumpToTopFromRight)
+            if (animationState != AnimationState.Jump && animationState != AnimationState.JumpToTopFromLeft && animationState != AnimationState.JumpToTopFromRight)
             {
                 shadowAlphaAnimationDirection = 1;
             }
@@ -409,14 +409,14 @@ public class Player : MonoBehaviour
             controlTouchStartPos = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
             controlTouchFingerID = 1;
         }
-        if (animationState == Player.AnimationState.None)
+        if (animationState == AnimationState.None)
         {
             // Falling is checked only when idle, so a move or flip that is under way finishes
             // first. Distances of 1 or less are ignored so the start cannot count as a gap.
             if (CanFallDown(false) && distanceTraveled > 1f && distanceTraveled < octagonManager.GetLevelLength())
             {
                 animationDuration = fallAnimationDuration;
-                animationState = Player.AnimationState.FallDown;
+                animationState = AnimationState.FallDown;
                 AudioManager.Instance.FallDown();
             }
             else
@@ -432,7 +432,7 @@ public class Player : MonoBehaviour
             }
         }
         // Flips pass over obstacles without a hit.
-        if (animationState != Player.AnimationState.JumpToTopFromLeft && animationState != Player.AnimationState.JumpToTopFromRight)
+        if (animationState != AnimationState.JumpToTopFromLeft && animationState != AnimationState.JumpToTopFromRight)
         {
             // Uses the transform placed last step, because UpdatePos runs after this.
             CheckObstacleHit();
@@ -442,7 +442,7 @@ public class Player : MonoBehaviour
         octagonManager.UpdateCameraZPos(cameraTransform.position.z);
         if (animationProgress >= 1f)
         {
-            if (animationState == Player.AnimationState.FallDown)
+            if (animationState == AnimationState.FallDown)
             {
                 if (octagonManager.IsEndlessMode())
                 {
@@ -456,7 +456,7 @@ public class Player : MonoBehaviour
             }
             else
             {
-                if (animationState == Player.AnimationState.WaitForEnd)
+                if (animationState == AnimationState.WaitForEnd)
                 {
                     if (octagonManager.IsEndlessMode())
                     {
@@ -478,20 +478,20 @@ public class Player : MonoBehaviour
                     side = animationEndSide;
                 }
             }
-            if (animationState == Player.AnimationState.JumpToTopFromLeft || animationState == Player.AnimationState.JumpToTopFromRight)
+            if (animationState == AnimationState.JumpToTopFromLeft || animationState == AnimationState.JumpToTopFromRight)
             {
                 // Marks that the last move was a flip, which adds extra speed to a fall that
                 // starts right away.
                 jumpedToNothingOnOtherSide = true;
             }
-            animationState = Player.AnimationState.None;
+            animationState = AnimationState.None;
             animationProgress = 0f;
             // Checks for a gap again at once, so a move that lands over nothing starts falling in
             // the same step.
             if (CanFallDown(false) && distanceTraveled > 1f && distanceTraveled < octagonManager.GetLevelLength())
             {
                 animationDuration = fallAnimationDuration;
-                animationState = Player.AnimationState.FallDown;
+                animationState = AnimationState.FallDown;
                 AudioManager.Instance.FallDown();
             }
         }
@@ -669,7 +669,7 @@ public class Player : MonoBehaviour
 
     private void MoveToLeftInner()
     {
-        animationState = Player.AnimationState.MoveToLeftInner;
+        animationState = AnimationState.MoveToLeftInner;
         animationDuration = moveAnimationDuration;
         animationEndPivot = pivot;
         animationEndSide = octagonGenerator.LeftInnerSide(side);
@@ -677,7 +677,7 @@ public class Player : MonoBehaviour
 
     private void MoveToLeftOuter()
     {
-        animationState = Player.AnimationState.MoveToLeftOuter;
+        animationState = AnimationState.MoveToLeftOuter;
         animationDuration = moveAnimationDuration;
         animationEndPivot = octagonGenerator.LeftOuterPivot(pivot, side);
         animationEndSide = octagonGenerator.LeftOuterSide(side);
@@ -685,7 +685,7 @@ public class Player : MonoBehaviour
 
     private void MoveToLeft()
     {
-        animationState = Player.AnimationState.MoveToLeft;
+        animationState = AnimationState.MoveToLeft;
         animationDuration = moveAnimationDuration;
         animationEndPivot = octagonGenerator.LeftPivot(pivot, side);
         animationEndSide = side;
@@ -693,7 +693,7 @@ public class Player : MonoBehaviour
 
     private void MoveToRightInner()
     {
-        animationState = Player.AnimationState.MoveToRightInner;
+        animationState = AnimationState.MoveToRightInner;
         animationDuration = moveAnimationDuration;
         animationEndPivot = pivot;
         animationEndSide = octagonGenerator.RightInnerSide(side);
@@ -701,7 +701,7 @@ public class Player : MonoBehaviour
 
     private void MoveToRightOuter()
     {
-        animationState = Player.AnimationState.MoveToRightOuter;
+        animationState = AnimationState.MoveToRightOuter;
         animationDuration = moveAnimationDuration;
         animationEndPivot = octagonGenerator.RightOuterPivot(pivot, side);
         animationEndSide = octagonGenerator.RightOuterSide(side);
@@ -709,7 +709,7 @@ public class Player : MonoBehaviour
 
     private void MoveToRight()
     {
-        animationState = Player.AnimationState.MoveToRight;
+        animationState = AnimationState.MoveToRight;
         animationDuration = moveAnimationDuration;
         animationEndPivot = octagonGenerator.RightPivot(pivot, side);
         animationEndSide = side;
@@ -717,7 +717,7 @@ public class Player : MonoBehaviour
 
     private void JumpToTopFromLeft()
     {
-        animationState = Player.AnimationState.JumpToTopFromLeft;
+        animationState = AnimationState.JumpToTopFromLeft;
         animationDuration = jumpAnimationDuration;
         animationEndPivot = pivot;
         animationEndSide = octagonGenerator.OpposingSide(side);
@@ -726,7 +726,7 @@ public class Player : MonoBehaviour
 
     private void JumpToTopFromRight()
     {
-        animationState = Player.AnimationState.JumpToTopFromRight;
+        animationState = AnimationState.JumpToTopFromRight;
         animationDuration = jumpAnimationDuration;
         animationEndPivot = pivot;
         animationEndSide = octagonGenerator.OpposingSide(side);
@@ -738,7 +738,7 @@ public class Player : MonoBehaviour
     /// </summary>
     private void Jump()
     {
-        animationState = Player.AnimationState.Jump;
+        animationState = AnimationState.Jump;
         animationDuration = jumpAnimationDuration * 2f;
         shadowAlphaAnimationDirection = -1;
     }
@@ -748,7 +748,7 @@ public class Player : MonoBehaviour
     /// </summary>
     private void WaitForEnd()
     {
-        animationState = Player.AnimationState.WaitForEnd;
+        animationState = AnimationState.WaitForEnd;
         animationDuration = jumpAnimationDuration * 2f;
     }
 
@@ -883,7 +883,7 @@ public class Player : MonoBehaviour
     /// </summary>
     private float PlayerBodyDistanceFromOuterPivotForOuterMoveAnimation()
     {
-        bool isRightMove = animationState == Player.AnimationState.MoveToRightOuter;
+        bool isRightMove = animationState == AnimationState.MoveToRightOuter;
         // 0.3926991 is pi/8, half of an octagon's 45 degree central angle. x is half a wall's
         // width at this radius and y is half the body's size pushed out to the corner.
         Vector2 cornerOffset = new Vector2(Mathf.Tan(0.3926991f) * octagonGenerator.octagonRadius, playerBodySize / 2f / Mathf.Cos(0.3926991f));
@@ -955,14 +955,14 @@ public class Player : MonoBehaviour
                 swayProgress = -(1f - animationProgress) * 4f;
             }
         }
-        if (animationState == Player.AnimationState.MoveToLeft)
+        if (animationState == AnimationState.MoveToLeft)
         {
             position = Vector2.Lerp(pivot, animationEndPivot, animationProgress);
             hullRotation += animationProgress * 3.1415927f / 4f;
         }
         else
         {
-            if (animationState == Player.AnimationState.MoveToLeftInner)
+            if (animationState == AnimationState.MoveToLeftInner)
             {
                 rotation -= animationProgress * 3.1415927f / 4f;
                 hullRotation += animationProgress * 3.1415927f / 4f;
@@ -970,7 +970,7 @@ public class Player : MonoBehaviour
             }
             else
             {
-                if (animationState == Player.AnimationState.MoveToLeftOuter)
+                if (animationState == AnimationState.MoveToLeftOuter)
                 {
                     Vector2 outerPivot = octagonGenerator.OpposingPivot(pivot, side);
                     float angle = (float)side * 3.1415927f / 4f + 1.5707964f + animationProgress * 3.1415927f / 4f;
@@ -984,14 +984,14 @@ public class Player : MonoBehaviour
                 }
                 else
                 {
-                    if (animationState == Player.AnimationState.MoveToRight)
+                    if (animationState == AnimationState.MoveToRight)
                     {
                         position = Vector2.Lerp(pivot, animationEndPivot, animationProgress);
                         hullRotation -= animationProgress * 3.1415927f / 4f;
                     }
                     else
                     {
-                        if (animationState == Player.AnimationState.MoveToRightInner)
+                        if (animationState == AnimationState.MoveToRightInner)
                         {
                             rotation += animationProgress * 3.1415927f / 4f;
                             hullRotation -= animationProgress * 3.1415927f / 4f;
@@ -999,7 +999,7 @@ public class Player : MonoBehaviour
                         }
                         else
                         {
-                            if (animationState == Player.AnimationState.MoveToRightOuter)
+                            if (animationState == AnimationState.MoveToRightOuter)
                             {
                                 Vector2 outerPivot2 = octagonGenerator.OpposingPivot(pivot, side);
                                 float angle2 = (float)side * 3.1415927f / 4f + 1.5707964f - animationProgress * 3.1415927f / 4f;
@@ -1011,7 +1011,7 @@ public class Player : MonoBehaviour
                             }
                             else
                             {
-                                if (animationState == Player.AnimationState.JumpToTopFromLeft)
+                                if (animationState == AnimationState.JumpToTopFromLeft)
                                 {
                                     rotation -= animationProgress * 3.1415927f;
                                     bodyRoll = animationProgress * 3.1415927f * 2f;
@@ -1021,7 +1021,7 @@ public class Player : MonoBehaviour
                                 }
                                 else
                                 {
-                                    if (animationState == Player.AnimationState.JumpToTopFromRight)
+                                    if (animationState == AnimationState.JumpToTopFromRight)
                                     {
                                         rotation += animationProgress * 3.1415927f;
                                         bodyRoll = animationProgress * 3.1415927f * 2f;
@@ -1029,14 +1029,14 @@ public class Player : MonoBehaviour
                                     }
                                     else
                                     {
-                                        if (animationState == Player.AnimationState.Jump)
+                                        if (animationState == AnimationState.Jump)
                                         {
                                             bodyRoll = animationProgress * 3.1415927f * 4f;
                                             bodyOffsetY = bodyDistanceFromPivot * (jumpProgress - 1f);
                                         }
                                         else
                                         {
-                                            if (animationState == Player.AnimationState.FallDown)
+                                            if (animationState == AnimationState.FallDown)
                                             {
                                                 // Fall offset = -d - g*t²/2, with t = progress *
                                                 // fallAnimationDuration. After a flip it also
@@ -1083,7 +1083,7 @@ public class Player : MonoBehaviour
         // Negative, so the 0.5 s repeat check passes on the first press.
         lastKeyDownTime = -1f;
         controlTouchFingerID = -1;
-        animationState = Player.AnimationState.None;
+        animationState = AnimationState.None;
         distanceTraveled = 0f;
         animationProgress = 0f;
         // Must be above zero, because speed only grows by multiplying.
