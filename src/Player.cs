@@ -292,7 +292,7 @@ public class Player : MonoBehaviour
         {
             // Strip twist ramps from 0 to 0.5 degrees over the level, converted to radians and
             // signed by the last turn. Halfway through a level it is 0.25 degrees.
-            stripsManager.globalAngleStep = distanceTraveled / octagonManager.GetLevelLength() * 0.5f * 0.017453292f * stripsManager.globalAngleStepSign;
+            stripsManager.globalAngleStep = distanceTraveled / octagonManager.GetLevelLength() * 0.5f * Mathf.Deg2Rad * stripsManager.globalAngleStepSign;
             if (octagonManager.IsEndlessMode())
             {
                 // Endless speed grows with distance and reaches the 1.055 cap at about 7935 units.
@@ -499,7 +499,7 @@ public class Player : MonoBehaviour
 
     private void HandleLeftMove()
     {
-        stripsManager.closeAngleStep = -0.017453292f;
+        stripsManager.closeAngleStep = -Mathf.Deg2Rad;
         stripsManager.globalAngleStepSign = -1f;
         // Tries the options in order: inner corner then outer corner, first at the position after
         // the move, then at the current one. If neither has a wall, it slides along the same side.
@@ -537,7 +537,7 @@ public class Player : MonoBehaviour
 
     private void HandleRightMove()
     {
-        stripsManager.closeAngleStep = 0.017453292f;
+        stripsManager.closeAngleStep = Mathf.Deg2Rad;
         stripsManager.globalAngleStepSign = 1f;
         if (CanMoveToRightInner(true))
         {
@@ -626,7 +626,7 @@ public class Player : MonoBehaviour
             {
                 // Angle in degrees, folded into 0 to 360. Right covers 315 to 45, left 135 to 225
                 // and up 45 to 135. Down does nothing, but it still consumes the touch.
-                float swipeAngle = 57.29578f * Mathf.Atan2(swipeDelta.y, swipeDelta.x);
+                float swipeAngle = Mathf.Rad2Deg * Mathf.Atan2(swipeDelta.y, swipeDelta.x);
                 if (swipeAngle < 0f)
                 {
                     swipeAngle += 360f;
@@ -853,7 +853,7 @@ public class Player : MonoBehaviour
     private Vector2 PlayerBodyPosXY(Vector2 pivot, int side)
     {
         // Each side is 45 degrees, and side 0 points straight down (-y) from the pivot.
-        float angle = (float)side * 3.1415927f / 4f - 1.5707964f;
+        float angle = (float)side * Mathf.PI / 4f - 1.5707964f;
         return PositionAtCircle(pivot, angle, bodyDistanceFromPivot);
     }
 
@@ -891,21 +891,21 @@ public class Player : MonoBehaviour
         float outerRadius = octagonGenerator.octagonRadius / Mathf.Cos(0.3926991f) + playerBodySize / 2f / Mathf.Cos(0.3926991f);
         Vector2 outerPivot = octagonGenerator.OpposingPivot(pivot, side);
         int opposingSide = octagonGenerator.OpposingSide(side);
-        float angle = (float)opposingSide * 3.1415927f / 4f - 1.5707964f + animationProgress * 3.1415927f / 4f * (float)(isRightMove ? -1 : 1);
+        float angle = (float)opposingSide * Mathf.PI / 4f - 1.5707964f + animationProgress * Mathf.PI / 4f * (float)(isRightMove ? -1 : 1);
         Vector2 rayEnd = PositionAtCircle(outerPivot, angle, outerRadius);
         Vector2 startBodyPos = PlayerBodyPosXY(pivot, side);
         Vector2 startCorner = pivot + octagonGenerator.TransformVectorFromBottomSideSpaceToAnySideSpace(new Vector2(cornerOffset.x * (float)(isRightMove ? 1 : -1), cornerOffset.y - octagonGenerator.octagonRadius), side);
-        float middleAngle = (float)opposingSide * 3.1415927f / 4f - 1.5707964f + 0.3926991f * (float)(isRightMove ? -1 : 1);
+        float middleAngle = (float)opposingSide * Mathf.PI / 4f - 1.5707964f + 0.3926991f * (float)(isRightMove ? -1 : 1);
         Vector2 middlePoint = PositionAtCircle(outerPivot, middleAngle, outerRadius);
         Vector2 endCorner = animationEndPivot + octagonGenerator.TransformVectorFromBottomSideSpaceToAnySideSpace(new Vector2(cornerOffset.x * (float)(isRightMove ? -1 : 1), cornerOffset.y - octagonGenerator.octagonRadius), animationEndSide);
         Vector2 endBodyPos = PlayerBodyPosXY(animationEndPivot, animationEndSide);
         // The whole turn sweeps pi/4 radians. cornerAngle marks where the ray leaves the first
         // straight piece, and pi/4 - cornerAngle marks where it reaches the last one.
-        if (animationProgress * 3.1415927f / 4f < cornerAngle)
+        if (animationProgress * Mathf.PI / 4f < cornerAngle)
         {
             return (IntersectLines(startBodyPos, startCorner, outerPivot, rayEnd) - outerPivot).magnitude;
         }
-        if (animationProgress * 3.1415927f / 4f < 0.7853982f - cornerAngle)
+        if (animationProgress * Mathf.PI / 4f < 0.7853982f - cornerAngle)
         {
             // Between the corners the path has two pieces meeting at middlePoint, which lies
             // halfway through the turn.
@@ -930,7 +930,7 @@ public class Player : MonoBehaviour
     private void UpdatePos()
     {
         Vector2 position = pivot;
-        float rotation = (float)side * 3.1415927f / 4f;
+        float rotation = (float)side * Mathf.PI / 4f;
         float bodyRoll = 0f;
         float hullRotation = 0f;
         float bodyOffsetY = -bodyDistanceFromPivot;
@@ -958,63 +958,63 @@ public class Player : MonoBehaviour
         if (animationState == AnimationState.MoveToLeft)
         {
             position = Vector2.Lerp(pivot, animationEndPivot, animationProgress);
-            hullRotation += animationProgress * 3.1415927f / 4f;
+            hullRotation += animationProgress * Mathf.PI / 4f;
         }
         else
         {
             if (animationState == AnimationState.MoveToLeftInner)
             {
-                rotation -= animationProgress * 3.1415927f / 4f;
-                hullRotation += animationProgress * 3.1415927f / 4f;
-                shadowRotation = swayProgress * 3.1415927f / 20f;
+                rotation -= animationProgress * Mathf.PI / 4f;
+                hullRotation += animationProgress * Mathf.PI / 4f;
+                shadowRotation = swayProgress * Mathf.PI / 20f;
             }
             else
             {
                 if (animationState == AnimationState.MoveToLeftOuter)
                 {
                     Vector2 outerPivot = octagonGenerator.OpposingPivot(pivot, side);
-                    float angle = (float)side * 3.1415927f / 4f + 1.5707964f + animationProgress * 3.1415927f / 4f;
+                    float angle = (float)side * Mathf.PI / 4f + 1.5707964f + animationProgress * Mathf.PI / 4f;
                     // Orbits the opposing pivot at twice the radius to swing around the outer
                     // corner.
                     position = PositionAtCircle(outerPivot, angle, octagonGenerator.octagonRadius * 2f);
-                    rotation += animationProgress * 3.1415927f / 4f;
-                    hullRotation += animationProgress * 3.1415927f / 4f;
+                    rotation += animationProgress * Mathf.PI / 4f;
+                    hullRotation += animationProgress * Mathf.PI / 4f;
                     bodyOffsetY = -2f * octagonGenerator.octagonRadius + PlayerBodyDistanceFromOuterPivotForOuterMoveAnimation();
-                    shadowRotation = -swayProgress * 3.1415927f / 20f;
+                    shadowRotation = -swayProgress * Mathf.PI / 20f;
                 }
                 else
                 {
                     if (animationState == AnimationState.MoveToRight)
                     {
                         position = Vector2.Lerp(pivot, animationEndPivot, animationProgress);
-                        hullRotation -= animationProgress * 3.1415927f / 4f;
+                        hullRotation -= animationProgress * Mathf.PI / 4f;
                     }
                     else
                     {
                         if (animationState == AnimationState.MoveToRightInner)
                         {
-                            rotation += animationProgress * 3.1415927f / 4f;
-                            hullRotation -= animationProgress * 3.1415927f / 4f;
-                            shadowRotation = -swayProgress * 3.1415927f / 20f;
+                            rotation += animationProgress * Mathf.PI / 4f;
+                            hullRotation -= animationProgress * Mathf.PI / 4f;
+                            shadowRotation = -swayProgress * Mathf.PI / 20f;
                         }
                         else
                         {
                             if (animationState == AnimationState.MoveToRightOuter)
                             {
                                 Vector2 outerPivot2 = octagonGenerator.OpposingPivot(pivot, side);
-                                float angle2 = (float)side * 3.1415927f / 4f + 1.5707964f - animationProgress * 3.1415927f / 4f;
+                                float angle2 = (float)side * Mathf.PI / 4f + 1.5707964f - animationProgress * Mathf.PI / 4f;
                                 position = PositionAtCircle(outerPivot2, angle2, octagonGenerator.octagonRadius * 2f);
-                                rotation -= animationProgress * 3.1415927f / 4f;
-                                hullRotation -= animationProgress * 3.1415927f / 4f;
+                                rotation -= animationProgress * Mathf.PI / 4f;
+                                hullRotation -= animationProgress * Mathf.PI / 4f;
                                 bodyOffsetY = -2f * octagonGenerator.octagonRadius + PlayerBodyDistanceFromOuterPivotForOuterMoveAnimation();
-                                shadowRotation = swayProgress * 3.1415927f / 20f;
+                                shadowRotation = swayProgress * Mathf.PI / 20f;
                             }
                             else
                             {
                                 if (animationState == AnimationState.JumpToTopFromLeft)
                                 {
-                                    rotation -= animationProgress * 3.1415927f;
-                                    bodyRoll = animationProgress * 3.1415927f * 2f;
+                                    rotation -= animationProgress * Mathf.PI;
+                                    bodyRoll = animationProgress * Mathf.PI * 2f;
                                     // At mid-flip the body reaches the pivot. By the end it has
                                     // turned pi and sits on the opposite wall.
                                     bodyOffsetY = bodyDistanceFromPivot * (jumpProgress - 1f);
@@ -1023,15 +1023,15 @@ public class Player : MonoBehaviour
                                 {
                                     if (animationState == AnimationState.JumpToTopFromRight)
                                     {
-                                        rotation += animationProgress * 3.1415927f;
-                                        bodyRoll = animationProgress * 3.1415927f * 2f;
+                                        rotation += animationProgress * Mathf.PI;
+                                        bodyRoll = animationProgress * Mathf.PI * 2f;
                                         bodyOffsetY = bodyDistanceFromPivot * (jumpProgress - 1f);
                                     }
                                     else
                                     {
                                         if (animationState == AnimationState.Jump)
                                         {
-                                            bodyRoll = animationProgress * 3.1415927f * 4f;
+                                            bodyRoll = animationProgress * Mathf.PI * 4f;
                                             bodyOffsetY = bodyDistanceFromPivot * (jumpProgress - 1f);
                                         }
                                         else
@@ -1055,7 +1055,7 @@ public class Player : MonoBehaviour
             }
         }
         thisTransform.position = Vector2To3(position, distanceTraveled);
-        thisTransform.eulerAngles = new Vector3(0f, 0f, rotation * 57.29578f);
+        thisTransform.eulerAngles = new Vector3(0f, 0f, rotation * Mathf.Rad2Deg);
         if (cameraShakeTime > 0f)
         {
             // Amplitude grows with the hit count. After one hit it is 1.25, so the camera jitters
@@ -1070,9 +1070,9 @@ public class Player : MonoBehaviour
         // Uses the runner's up vector, so the view rolls with the wall the runner is on.
         cameraTransform.LookAt(thisTransform.position, thisTransform.up);
         bodyTransform.localPosition = new Vector3(0f, bodyOffsetY, 0f);
-        bodyTransform.localEulerAngles = new Vector3(bodyRoll * 57.29578f, 0f, 0f);
-        hullTransform.localEulerAngles = new Vector3(0f, 0f, hullRotation * 57.29578f);
-        shadowTransform.localEulerAngles = new Vector3(90f, 0f, shadowRotation * 57.29578f);
+        bodyTransform.localEulerAngles = new Vector3(bodyRoll * Mathf.Rad2Deg, 0f, 0f);
+        hullTransform.localEulerAngles = new Vector3(0f, 0f, hullRotation * Mathf.Rad2Deg);
+        shadowTransform.localEulerAngles = new Vector3(90f, 0f, shadowRotation * Mathf.Rad2Deg);
     }
 
     public void ResetPlayer()
