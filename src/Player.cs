@@ -355,7 +355,7 @@ public class Player : MonoBehaviour
         if (animationState != AnimationState.FallDown)
         {
             distanceTraveled += currentSpeed;
-            elapsedTime += (double)Time.deltaTime;
+            elapsedTime += Time.deltaTime;
         }
         if (animationState != AnimationState.None && animationProgress < 1f)
         {
@@ -578,17 +578,17 @@ public class Player : MonoBehaviour
             controlTouchFingerID = 1;
             // Maps the screen to a 640-unit-high reference space that keeps the aspect ratio. A
             // 1920x1080 screen is about 1137.8 units wide.
-            float referenceWidth = (float)Screen.width / (float)Screen.height * 640f;
-            float touchX = controlTouchStartPos.x / (float)Screen.width * referenceWidth;
-            float touchY = controlTouchStartPos.y / (float)Screen.height * 640f;
+            float referenceWidth = (float)Screen.width / Screen.height * 640f;
+            float touchX = controlTouchStartPos.x / Screen.width * referenceWidth;
+            float touchY = controlTouchStartPos.y / Screen.height * 640f;
             // In tap mode, a press inside the top-right square of 88x88 reference units is
             // ignored.
             if (!octagonManager.IsSwipeControls() && (touchX <= referenceWidth - 88f || touchY <= 552f))
             {
                 // Bottom half moves left or right by screen half. Top half flips.
-                if (Input.mousePosition.y < (float)(Screen.height / 2))
+                if (Input.mousePosition.y < Screen.height / 2)
                 {
-                    float halfWidth = (float)(Screen.width / 2);
+                    float halfWidth = Screen.width / 2;
                     if (Input.mousePosition.x < halfWidth)
                     {
                         AudioManager.Instance.MoveLeft();
@@ -596,7 +596,7 @@ public class Player : MonoBehaviour
                     }
                     else
                     {
-                        if ((double)Input.mousePosition.x > Screen.width - halfWidth)
+                        if (Input.mousePosition.x > Screen.width - halfWidth)
                         {
                             AudioManager.Instance.MoveRight();
                             HandleRightMove();
@@ -606,7 +606,7 @@ public class Player : MonoBehaviour
                 else
                 {
                     AudioManager.Instance.Flip();
-                    if ((double)Input.mousePosition.x > Screen.width * 0.5)
+                    if (Input.mousePosition.x > Screen.width * 0.5)
                     {
                         JumpToTopFromLeft();
                     }
@@ -649,7 +649,7 @@ public class Player : MonoBehaviour
                         {
                             AudioManager.Instance.Flip();
                             // The flip direction follows the screen half where the swipe started.
-                            if ((double)controlTouchStartPos.x > Screen.width * 0.5)
+                            if (controlTouchStartPos.x > Screen.width * 0.5)
                             {
                                 JumpToTopFromLeft();
                             }
@@ -801,8 +801,7 @@ public class Player : MonoBehaviour
         // distance per fixed step and 60 steps per second are assumed, so the default 1/6 s move
         // looks 10 steps ahead; at a speed of 0.75 that is 7.5 units further along z.
         float rayZ = distanceTraveled + (useFuturePos ? moveAnimationDuration * 60f * currentSpeed : 0f);
-        Ray ray;
-        ray = new Ray();
+        Ray ray = new Ray();
         ray.origin = Vector2To3(pivot, rayZ);
         Vector2 opposingPivot = octagonGenerator.OpposingPivot(pivot, side);
         ray.direction = Vector2To3(opposingPivot, rayZ) - ray.origin;
@@ -840,7 +839,7 @@ public class Player : MonoBehaviour
                 hitObstaclesCount++;
                 // Each new hit lengthens the shake: the first lasts 10/60 s, the second 40/60 s
                 // and the third 70/60 s.
-                cameraShakeTime = ((float)(30 * hitObstaclesCount) - 20f) / 60f;
+                cameraShakeTime = (30 * hitObstaclesCount - 20f) / 60f;
             }
         }
     }
@@ -853,7 +852,7 @@ public class Player : MonoBehaviour
     private Vector2 PlayerBodyPosXY(Vector2 pivot, int side)
     {
         // Each side is 45 degrees, and side 0 points straight down (-y) from the pivot.
-        float angle = (float)side * Mathf.PI / 4f - 1.5707964f;
+        float angle = side * Mathf.PI / 4f - 1.5707964f;
         return PositionAtCircle(pivot, angle, bodyDistanceFromPivot);
     }
 
@@ -891,13 +890,13 @@ public class Player : MonoBehaviour
         float outerRadius = octagonGenerator.octagonRadius / Mathf.Cos(0.3926991f) + playerBodySize / 2f / Mathf.Cos(0.3926991f);
         Vector2 outerPivot = octagonGenerator.OpposingPivot(pivot, side);
         int opposingSide = octagonGenerator.OpposingSide(side);
-        float angle = (float)opposingSide * Mathf.PI / 4f - 1.5707964f + animationProgress * Mathf.PI / 4f * (float)(isRightMove ? -1 : 1);
+        float angle = opposingSide * Mathf.PI / 4f - 1.5707964f + animationProgress * Mathf.PI / 4f * (isRightMove ? -1 : 1);
         Vector2 rayEnd = PositionAtCircle(outerPivot, angle, outerRadius);
         Vector2 startBodyPos = PlayerBodyPosXY(pivot, side);
-        Vector2 startCorner = pivot + octagonGenerator.TransformVectorFromBottomSideSpaceToAnySideSpace(new Vector2(cornerOffset.x * (float)(isRightMove ? 1 : -1), cornerOffset.y - octagonGenerator.octagonRadius), side);
-        float middleAngle = (float)opposingSide * Mathf.PI / 4f - 1.5707964f + 0.3926991f * (float)(isRightMove ? -1 : 1);
+        Vector2 startCorner = pivot + octagonGenerator.TransformVectorFromBottomSideSpaceToAnySideSpace(new Vector2(cornerOffset.x * (isRightMove ? 1 : -1), cornerOffset.y - octagonGenerator.octagonRadius), side);
+        float middleAngle = opposingSide * Mathf.PI / 4f - 1.5707964f + 0.3926991f * (isRightMove ? -1 : 1);
         Vector2 middlePoint = PositionAtCircle(outerPivot, middleAngle, outerRadius);
-        Vector2 endCorner = animationEndPivot + octagonGenerator.TransformVectorFromBottomSideSpaceToAnySideSpace(new Vector2(cornerOffset.x * (float)(isRightMove ? -1 : 1), cornerOffset.y - octagonGenerator.octagonRadius), animationEndSide);
+        Vector2 endCorner = animationEndPivot + octagonGenerator.TransformVectorFromBottomSideSpaceToAnySideSpace(new Vector2(cornerOffset.x * (isRightMove ? -1 : 1), cornerOffset.y - octagonGenerator.octagonRadius), animationEndSide);
         Vector2 endBodyPos = PlayerBodyPosXY(animationEndPivot, animationEndSide);
         // The whole turn sweeps pi/4 radians. cornerAngle marks where the ray leaves the first
         // straight piece, and pi/4 - cornerAngle marks where it reaches the last one.
@@ -930,7 +929,7 @@ public class Player : MonoBehaviour
     private void UpdatePos()
     {
         Vector2 position = pivot;
-        float rotation = (float)side * Mathf.PI / 4f;
+        float rotation = side * Mathf.PI / 4f;
         float bodyRoll = 0f;
         float hullRotation = 0f;
         float bodyOffsetY = -bodyDistanceFromPivot;
@@ -973,7 +972,7 @@ public class Player : MonoBehaviour
                 if (animationState == AnimationState.MoveToLeftOuter)
                 {
                     Vector2 outerPivot = octagonGenerator.OpposingPivot(pivot, side);
-                    float angle = (float)side * Mathf.PI / 4f + 1.5707964f + animationProgress * Mathf.PI / 4f;
+                    float angle = side * Mathf.PI / 4f + 1.5707964f + animationProgress * Mathf.PI / 4f;
                     // Orbits the opposing pivot at twice the radius to swing around the outer
                     // corner.
                     position = PositionAtCircle(outerPivot, angle, octagonGenerator.octagonRadius * 2f);
@@ -1002,7 +1001,7 @@ public class Player : MonoBehaviour
                             if (animationState == AnimationState.MoveToRightOuter)
                             {
                                 Vector2 outerPivot2 = octagonGenerator.OpposingPivot(pivot, side);
-                                float angle2 = (float)side * Mathf.PI / 4f + 1.5707964f - animationProgress * Mathf.PI / 4f;
+                                float angle2 = side * Mathf.PI / 4f + 1.5707964f - animationProgress * Mathf.PI / 4f;
                                 position = PositionAtCircle(outerPivot2, angle2, octagonGenerator.octagonRadius * 2f);
                                 rotation -= animationProgress * Mathf.PI / 4f;
                                 hullRotation -= animationProgress * Mathf.PI / 4f;
@@ -1060,7 +1059,7 @@ public class Player : MonoBehaviour
         {
             // Amplitude grows with the hit count. After one hit it is 1.25, so the camera jitters
             // up to 0.625 each way on x and y.
-            float shakeAmount = 1f + 0.25f * (float)hitObstaclesCount;
+            float shakeAmount = 1f + 0.25f * hitObstaclesCount;
             cameraTransform.localPosition = new Vector3((UnityEngine.Random.value - 0.5f) * shakeAmount, (UnityEngine.Random.value - 0.5f) * shakeAmount, cameraZOffset);
         }
         else
@@ -1106,13 +1105,13 @@ public class Player : MonoBehaviour
             int currentLevelIndex = octagonManager.GetCurrentLevelIndex();
             if (currentLevelIndex < 10)
             {
-                maxSpeed = (float)currentLevelIndex * 0.015f + 0.55f;
+                maxSpeed = currentLevelIndex * 0.015f + 0.55f;
             }
             else
             {
                 if (currentLevelIndex > 10 && currentLevelIndex < 36)
                 {
-                    maxSpeed += (float)(currentLevelIndex - 10) * 0.01f;
+                    maxSpeed += (currentLevelIndex - 10) * 0.01f;
                 }
                 else
                 {
@@ -1124,7 +1123,7 @@ public class Player : MonoBehaviour
                     {
                         if (currentLevelIndex > 44 && currentLevelIndex < 55)
                         {
-                            maxSpeed += 0.25f + (float)(currentLevelIndex - 44) * 0.0025f;
+                            maxSpeed += 0.25f + (currentLevelIndex - 44) * 0.0025f;
                         }
                         else
                         {
