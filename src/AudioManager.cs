@@ -42,20 +42,20 @@ public class AudioManager : MonoBehaviour {
 
 		soundSources = new List<AudioSource>();
 		for (int i = 0; i < 5; i++) {
-			soundSources.Add(gameObject.AddComponent<AudioSource>() as AudioSource);		
+			soundSources.Add(gameObject.AddComponent<AudioSource>());		
 		}
 
-		musicSource = gameObject.AddComponent<AudioSource>() as AudioSource;
+		musicSource = gameObject.AddComponent<AudioSource>();
 		musicSource.loop = true;
 
-		pauseMusicSource = gameObject.AddComponent<AudioSource>() as AudioSource;
+		pauseMusicSource = gameObject.AddComponent<AudioSource>();
 		pauseMusicSource.loop = true;
 		pauseMusicSource.clip = pauseMusic;
 
 		isSoundEnabled = true;
 		if (PlayerPrefs.HasKey("soundEnabled")) {
 			// A missing key means sound on; any nonzero value means on.
-			isSoundEnabled = PlayerPrefs.GetInt("soundEnabled") == 0 ? false : true;
+			isSoundEnabled = PlayerPrefs.GetInt("soundEnabled") != 0;
 		}
 		// Listener volume mutes every source at once.
 		AudioListener.volume = isSoundEnabled ? 1.0f : 0.0f;
