@@ -137,11 +137,11 @@ public class OctagonManager : MonoBehaviour {
         }
     }
 
-    public void PlayServicesSubmitScoreSucceeded(string param1, Dictionary<string, object> param2) {
+    public void PlayServicesSubmitScoreSucceeded(string leaderboardId, Dictionary<string, object> result) {
         Debug.Log("PlayServicesSubmitScoreSucceeded");
     }
 
-    public void PlayServicesSubmitScoreFailed(string param1, string param2) {
+    public void PlayServicesSubmitScoreFailed(string leaderboardId, string error) {
         Debug.Log("PlayServicesSubmitScoreFailed");
     }
 
@@ -295,7 +295,7 @@ public class OctagonManager : MonoBehaviour {
         Debug.Log("level finished: " + levelIndex);
         if (PlayGameServices.isSignedIn()) {
             // The leaderboard shows a 1-based level count, so index 4 is submitted as 5.
-            PlayGameServices.submitScore("YOUR_CLASSIC_LEADERBOARD_ID", (long)(levelIndex + 1));
+            PlayGameServices.submitScore("YOUR_CLASSIC_LEADERBOARD_ID", levelIndex + 1);
         }
         longestDistance = 0f;
         if (highestFinishedLevelIndex < levelIndex) {

@@ -76,7 +76,7 @@ public class OctagonPart : MonoBehaviour {
         Quaternion rotate = Quaternion.Euler(0, 0, -45f);
         Matrix4x4 m = Matrix4x4.TRS(Vector3.zero, rotate, Vector3.one);
         // t and its x-mirror are the wedge tip points for the right and left joins.
-        Vector2 t = (Vector2)m.MultiplyPoint3x4(new Vector3(-width, octagonRadius + octagonPartHeight, 0f));
+        Vector2 t = m.MultiplyPoint3x4(new Vector3(-width, octagonRadius + octagonPartHeight, 0f));
         t -= new Vector2(0f, 2f * octagonRadius);
         Debug.Log(t.x.ToString("0.0000000"));
         Debug.Log(t.y.ToString("0.0000000"));
