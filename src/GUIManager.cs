@@ -128,7 +128,7 @@ public class GUIManager : MonoBehaviour
 
 		private float lastElapsedTime = 0f;
 		
-		private bool everyplayReadForRecording = false;
+		private bool everyplayReadyForRecording = false;
 
 		private int controlsChangedAlertViewShowCount = 0;
 
@@ -209,7 +209,7 @@ public class GUIManager : MonoBehaviour
 
 				failedLevelCounterToShowChartboost = 0;
 				
-				everyplayReadForRecording = false;
+				everyplayReadyForRecording = false;
 				Everyplay.ReadyForRecording += OnEveryplayReadyForRecording;
 				Everyplay.WasClosed += OnEveryplayWasClosed;
 				
@@ -1030,7 +1030,7 @@ public class GUIManager : MonoBehaviour
 		public void OnEveryplayReadyForRecording(bool enabled)
 		{
 				Debug.Log ("Everyplay enabled = " + enabled);
-				everyplayReadForRecording = enabled;
+				everyplayReadyForRecording = enabled;
 		}
 
 		#endregion
@@ -1273,7 +1273,7 @@ public class GUIManager : MonoBehaviour
 						return;
 				}
 				
-				if (!everyplayReadForRecording) {
+				if (!everyplayReadyForRecording) {
 						ShowEveryplay ();
 						
 						return;
@@ -1384,7 +1384,7 @@ public class GUIManager : MonoBehaviour
 
 				ShowControlsHelpIfNeeded ();
 
-				if (everyplayReadForRecording) {						
+				if (everyplayReadyForRecording) {						
 						Everyplay.StartRecording();
 				}
 		}
@@ -1423,7 +1423,7 @@ public class GUIManager : MonoBehaviour
 				
 				ShowControlsHelpIfNeeded ();
 
-				if (everyplayReadForRecording) {						
+				if (everyplayReadyForRecording) {						
 						Everyplay.StartRecording();
 				}
 		}
@@ -1452,7 +1452,7 @@ public class GUIManager : MonoBehaviour
 				
 				ShowControlsHelpIfNeeded ();
 				
-				if (everyplayReadForRecording) {						
+				if (everyplayReadyForRecording) {						
 						Everyplay.StartRecording();
 				}
 		}
