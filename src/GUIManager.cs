@@ -826,14 +826,14 @@ public class GUIManager : MonoBehaviour
 
 		#region Google Play Services
 
-		public void PlayGameServicesAuthenticationSucceeded(string param)
+		public void PlayGameServicesAuthenticationSucceeded(string playerId)
 		{
 								loggingInToGameServices = false;
 
 								Debug.Log ("PlayGameServicesAuthenticationSucceeded");
 		}
 
-		public void PlayGameServicesAuthenticationFailed(string param)
+		public void PlayGameServicesAuthenticationFailed(string error)
 		{
 								loggingInToGameServices = false;
 
@@ -874,7 +874,7 @@ public class GUIManager : MonoBehaviour
 				Debug.Log ("GoogleIABBillingSupported");
 		}
 		
-		public void GoogleIABBillingNotSupported(string param) 
+		public void GoogleIABBillingNotSupported(string error) 
 		{
 				Debug.Log ("GoogleIABBillingNotSupported");
 		}
@@ -923,7 +923,7 @@ public class GUIManager : MonoBehaviour
 				Debug.Log ("GoogleIABQueryInventorySucceeded");
 		}
 		
-		public void GoogleIABQueryInventoryFailed(string param) 
+		public void GoogleIABQueryInventoryFailed(string error) 
 		{
 				if(restoringPurchaseInProgress) {
 						EtceteraAndroid.showToast("Something went wrong with restoring previous prurchase", true);
@@ -935,7 +935,7 @@ public class GUIManager : MonoBehaviour
 				Debug.Log ("GoogleIABQueryInventoryFailed");
 		}
 
-		public void GoogleIABPurchaseSucceeded(GooglePurchase param)
+		public void GoogleIABPurchaseSucceeded(GooglePurchase purchase)
 		{
 				octagonManager.SetPremium ();
 				premiumCorner.Hide ();
@@ -953,13 +953,13 @@ public class GUIManager : MonoBehaviour
 				}
 		}
 
-		public void GoogleIABPurchaseFailed(string param)
+		public void GoogleIABPurchaseFailed(string error)
 		{
 				buyingProductInProgress = false;
 
-				Debug.Log ("GoogleIABPurchaseFailed " + param);
+				Debug.Log ("GoogleIABPurchaseFailed " + error);
 
-				if (param.IndexOf ("Item Already Owned") != -1) {
+				if (error.IndexOf ("Item Already Owned") != -1) {
 						octagonManager.SetPremium ();
 						premiumCorner.Hide ();
 						finishScreenWarningLabel.Hide ();
@@ -983,7 +983,7 @@ public class GUIManager : MonoBehaviour
 
 		#region Chartboost SDK
 
-		public void ChartboostDidDisplayInterstitial(CBLocation param) 
+		public void ChartboostDidDisplayInterstitial(CBLocation location) 
 		{
 				Debug.Log ("ChartboostDidDisplayInterstitial");
 
@@ -991,7 +991,7 @@ public class GUIManager : MonoBehaviour
 				AudioManager.Instance.PauseMusic();
 		}
 
-		public void ChartboostDidDismissInterstitial(CBLocation param) 
+		public void ChartboostDidDismissInterstitial(CBLocation location) 
 		{
 				Debug.Log ("ChartboostDidDismissInterstitial");
 
@@ -1004,13 +1004,13 @@ public class GUIManager : MonoBehaviour
 		}
 
 		// The interstitial has been fetched and cached, and is now ready to be shown in-app
-		public void ChartboostDidCacheInterstitial(CBLocation param) 
+		public void ChartboostDidCacheInterstitial(CBLocation location) 
 		{
 				Debug.Log ("ChartboostDidCacheInterstitial");
 		}
 
 		// The interstitial has failed to load, an error object is passed explaining what went wrong.
-		public void ChartboostDidFailToLoadInterstitial(CBLocation param, CBImpressionError error)
+		public void ChartboostDidFailToLoadInterstitial(CBLocation location, CBImpressionError error)
 		{
 				Debug.Log ("ChartboostDidFailToLoadInterstitial");
 
