@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 public class Player : MonoBehaviour
@@ -1060,7 +1059,7 @@ public class Player : MonoBehaviour
             // Amplitude grows with the hit count. After one hit it is 1.25, so the camera jitters
             // up to 0.625 each way on x and y.
             float shakeAmount = 1f + 0.25f * hitObstaclesCount;
-            cameraTransform.localPosition = new Vector3((UnityEngine.Random.value - 0.5f) * shakeAmount, (UnityEngine.Random.value - 0.5f) * shakeAmount, cameraZOffset);
+            cameraTransform.localPosition = new Vector3((Random.value - 0.5f) * shakeAmount, (Random.value - 0.5f) * shakeAmount, cameraZOffset);
         }
         else
         {
